@@ -10,7 +10,6 @@ using UnityEngine.ResourceManagement.AsyncOperations;
 
 namespace RiskOfNoir
 {
-    [BepInPlugin("com.BelviDex.RiskOfNoir", "RiskOfNoir", "5.0.3")]
     public partial class RiskOfNoirPlugin : BaseUnityPlugin
     {
         private static void AddEngiTurretBodyNoirEngiTurretSkin()
