@@ -1,4 +1,5 @@
-// Stand-in for Risk of Rain 2's game assembly (RoR2): its catalogs, skins, survivors and language. Not the game's code.
+// Stand-in for Risk of Rain 2's game assembly (RoR2): its catalogs, skins, survivors and language, and a plain
+// start-up of the game that builds the 20 survivor and turret bodies that RiskOfNoir dresses. Not the game's code.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,6 +42,8 @@ namespace RoR2
     {
         public static ResourceAvailability availability = new ResourceAvailability();
         private static GameObject[] bodyPrefabs = Array.Empty<GameObject>();
+
+        public static IEnumerable<GameObject> allBodyPrefabs => bodyPrefabs;
 
         public static void SetBodyPrefabs(GameObject[] newBodyPrefabs) => bodyPrefabs = newBodyPrefabs;
 
@@ -165,6 +168,91 @@ namespace RoR2
         // The token itself where the language has no string for it
         public static string GetString(string token) =>
             currentLanguage != null && currentLanguage.stringsByToken.TryGetValue(token, out var localizedString) ? localizedString : token;
+    }
+
+    // The game's start-up, as far as RiskOfNoir sees it
+    public static class StandInGame
+    {
+        // Each body and the renderers on its model; the Engi turrets are not survivors
+        private static readonly (string bodyName, bool survivor, string[] rendererNames)[] bodies =
+        {
+            ("MageBody", true, new[] { "MageMesh", "MageCapeMesh" }),
+            ("Bandit2Body", true, new[] { "Bandit2ArmsMesh", "Bandit2BodyMesh", "Bandit2CoatMesh", "BanditShotgunMesh", "Bandit2HatMesh", "BanditPistolMesh", "Bandit2AccessoriesMesh" }),
+            ("CaptainBody", true, new[] { "CaptainHat", "CaptainChestArmor", "Captain", "CaptainCoat", "CaptainGunArm", "CaptainHead", "CaptainUndercoat" }),
+            ("LoaderBody", true, new[] { "LoaderMechMesh", "PilotFemaleMesh", "PilotFemaleFoldedOverJumpsuit" }),
+            ("VoidSurvivorBody", true, new[] { "mdlVoidSurvivorBody", "mdlVoidSurvivorHead", "mdlVoidSurvivorMetal" }),
+            ("TreebotBody", true, new[] { "TreebotBotMesh", "TreebotRootMesh", "TreebotFlowerMesh", "TreebotLeafletMesh" }),
+            ("CommandoBody", true, new[] { "GunMesh.001", "GunMesh", "CommandoMesh" }),
+            ("EngiTurretBody", false, new[] { "EngiTurretMesh" }),
+            ("EngiWalkerTurretBody", false, new[] { "EngiWalkerTurretMesh" }),
+            ("HuntressBody", true, new[] { "HuntressMesh", "HuntressScarfMesh", "BowMesh" }),
+            ("RailgunnerBody", true, new[] { "mdlRailGunnerBase", "mdlRailgunProto" }),
+            ("MercBody", true, new[] { "MercMesh", "MercSwordMesh" }),
+            ("SeekerBody", true, new[] { "meshSeekerBody" }),
+            ("FalseSonBody", true, new[] { "FalseSon_Body", "FalseSon_Cloth", "L_FalseSon_Weapon" }),
+            ("ToolbotBody", true, new[] { "ToolbotMesh" }),
+            ("CrocoBody", true, new[] { "CrocoMesh", "CrocoSpineMesh" }),
+            ("ChefBody", true, new[] { "meshChef", "meshChefPizzaCutter", "meshlChefCleaver", "meshChefIceBox", "meshChefOven" }),
+            ("DrifterBody", true, new[] { "meshDrifter", "meshBag" }),
+            ("DroneTechBody", true, new[] { "DroneTech_Body", "DroneTech_Gun", "Operator_Glow_04", "Operator_Glow_01" }),
+            ("EngiBody", true, new[] { "EngiMesh" }),
+        };
+
+        // Builds the bodies and survivors into BodyCatalog and ContentManager, which are not yet available
+        public static void LoadContent()
+        {
+            var bodyPrefabs = new List<GameObject>();
+            var survivorDefs = new List<SurvivorDef>();
+            foreach (var (bodyName, survivor, rendererNames) in bodies)
+            {
+                var bodyPrefab = new GameObject(bodyName);
+                bodyPrefab.AddComponent<ModelLocator>().modelTransform = BuildModel(bodyName, rendererNames, bodyPrefab.transform);
+                bodyPrefabs.Add(bodyPrefab);
+                if (!survivor)
+                    continue;
+
+                var survivorDef = ScriptableObject.CreateInstance<SurvivorDef>();
+                survivorDef.bodyPrefab = bodyPrefab;
+                survivorDef.displayPrefab = new GameObject(bodyName.Replace("Body", "Display"));
+                BuildModel(bodyName, rendererNames, survivorDef.displayPrefab.transform);
+                survivorDefs.Add(survivorDef);
+            }
+
+            BodyCatalog.SetBodyPrefabs(bodyPrefabs.ToArray());
+            ContentManager.survivorDefs = survivorDefs.ToArray();
+        }
+
+        // A model with one default skin and a renderer for each name
+        private static Transform BuildModel(string bodyName, string[] rendererNames, Transform parent)
+        {
+            var model = new GameObject("mdl" + bodyName.Replace("Body", ""));
+            model.transform.parent = parent;
+
+            var defaultSkin = ScriptableObject.CreateInstance<SkinDef>();
+            defaultSkin.name = "skin" + bodyName.Replace("Body", "") + "Default";
+            defaultSkin.nameToken = "SKIN_DEFAULT";
+            defaultSkin.rootObject = model;
+            model.AddComponent<ModelSkinController>().skins = new[] { defaultSkin };
+
+            foreach (var rendererName in rendererNames)
+            {
+                var renderer = new GameObject(rendererName);
+                renderer.transform.parent = model.transform;
+                renderer.AddComponent<SkinnedMeshRenderer>();
+            }
+
+            return model.transform;
+        }
+
+        // Loads the content, makes BodyCatalog available and loads the current language
+        public static void Start()
+        {
+            LoadContent();
+            BodyCatalog.availability.MakeAvailable();
+            var language = new Language();
+            language.LoadStrings();
+            Language.currentLanguage = language;
+        }
     }
 }
 
