@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using RoR2;
+using UnityEngine;
+using Xunit;
+
+namespace RiskOfNoir.Tests
+{
+    // The bundle's prefab components and Helpers, as the engine runs them
+    public class ComponentTests
+    {
+        private static GameObject Child(GameObject parent, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.parent = parent.transform;
+            return child;
+        }
+
+        private static GameObject Model()
+        {
+            var model = new GameObject("mdlNoir");
+            model.AddComponent<ModelSkinController>();
+            return model;
+        }
+
+        [Fact]
+        public void InsertBonesPutsItsBonesAfterTheAfterPathBoneUntilDestroyed()
+        {
+            var model = Model();
+            var armature = Child(model, "Armature");
+            var hip = Child(armature, "Hip");
+            var spine = Child(hip, "Spine");
+            var bodyMesh = Child(model, "BodyMesh").AddComponent<SkinnedMeshRenderer>();
+            var hatMesh = Child(model, "HatMesh").AddComponent<SkinnedMeshRenderer>();
+            bodyMesh.bones = new[] { armature.transform, hip.transform, spine.transform };
+            hatMesh.bones = new[] { armature.transform };
+
+            var firstBone = Child(hip, "CoatBone");
+            var secondBone = Child(firstBone, "CoatTipBone");
+            firstBone.SetActive(false);
+            var insertBones = firstBone.AddComponent<InsertBones>();
+            insertBones.afterPath = "Armature/Hip";
+            insertBones.rendererPaths = new List<string> { "BodyMesh", "HatMesh", "NoSuchMesh" };
+            insertBones.newBones = new List<Transform> { firstBone.transform, secondBone.transform };
+            firstBone.SetActive(true);
+
+            Assert.Equal(new[] { armature.transform, hip.transform, firstBone.transform, secondBone.transform, spine.transform }, bodyMesh.bones);
+            Assert.Equal(new[] { armature.transform }, hatMesh.bones);
+
+            Object.Destroy(firstBone);
+
+            Assert.Equal(new[] { armature.transform, hip.transform, spine.transform }, bodyMesh.bones);
+            Assert.Equal(new[] { armature.transform }, hatMesh.bones);
+        }
+
+        [Fact]
+        public void AddDynamicCollidersGivesEachDynamicBoneTheCollidersAtItsPaths()
+        {
+            var model = Model();
+            var head = Child(model, "Head");
+            var headColliders = new[] { head.AddComponent<DynamicBoneCollider>(), head.AddComponent<DynamicBoneCollider>() };
+            Child(model, "Hand").AddComponent<DynamicBoneCollider>();
+
+            var tie = Child(model, "Tie");
+            tie.SetActive(false);
+            var dynamicBones = new[] { tie.AddComponent<DynamicBone>(), tie.AddComponent<DynamicBone>() };
+            tie.AddComponent<AddDynamicColliders>().paths = new List<string> { "Head", "NoSuchBone" };
+            tie.SetActive(true);
+
+            Assert.All(dynamicBones, dynamicBone => Assert.Equal(headColliders, dynamicBone.m_Colliders));
+        }
+
+        [Fact]
+        public void ClonePrefabKeepsAnInactiveCopyWhoseInstancesLoseClone()
+        {
+            var original = new GameObject("NoirHat");
+            Child(original, "Brim");
+
+            var prefab = Helpers.ClonePrefab(original);
+
+            Assert.Equal("NoirHat", prefab.name);
+            Assert.False(prefab.activeInHierarchy);
+            Assert.True(prefab.TryGetComponent(out RemoveClone _));
+            Assert.False(original.TryGetComponent(out RemoveClone _));
+            Assert.Equal("Brim", prefab.transform.GetChild(0).name);
+
+            var inactiveInstance = Object.Instantiate(prefab, prefab.transform.parent);
+            var instance = Object.Instantiate(inactiveInstance, Model().transform);
+
+            Assert.Equal("NoirHat(Clone)", inactiveInstance.name);
+            Assert.Equal("NoirHat", instance.name);
+            Assert.Equal("Brim", instance.transform.GetChild(0).name);
+        }
+
+        [Fact]
+        public void WithComponentAddsAndConfiguresWithTryComponentOnlyWhereThereIsNone()
+        {
+            var model = Model();
+
+            Assert.Same(model, model.WithComponent<ModelLocator>(locator => locator.modelTransform = model.transform));
+            Assert.Same(model.transform, model.GetComponent<ModelLocator>().modelTransform);
+
+            model.WithTryComponent<ModelLocator>(locator => locator.modelTransform = null);
+            model.WithTryComponent<CharacterModel>();
+            Assert.Single(model.GetComponents<ModelLocator>());
+            Assert.Same(model.transform, model.GetComponent<ModelLocator>().modelTransform);
+            Assert.Single(model.GetComponents<CharacterModel>());
+
+            var brim = new GameObject("Brim");
+            brim.transform.parent = model.transform;
+            Assert.Same(brim.transform, model.transform.GetChild(0, out var child));
+            Assert.Same(brim.transform, child);
+        }
+    }
+}
