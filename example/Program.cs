@@ -15,9 +15,11 @@ foreach (var bodyPrefab in BodyCatalog.allBodyPrefabs)
 {
     var modelSkins = bodyPrefab.GetComponent<ModelLocator>().modelTransform.GetComponent<ModelSkinController>().skins;
     var survivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == bodyPrefab);
-    var lobbySkins = survivorDef ? survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>().skins : Array.Empty<SkinDef>();
 
     Console.WriteLine(bodyPrefab.name);
-    Console.WriteLine("  model: " + string.Join(", ", modelSkins.Select(s => $"{s.name} \"{Language.GetString(s.nameToken)}\"")));
-    Console.WriteLine("  lobby: " + string.Join(", ", lobbySkins.Select(s => $"{s.name} \"{Language.GetString(s.nameToken)}\"")));
+    Console.WriteLine("  model: " + Describe(modelSkins));
+    if (survivorDef)
+        Console.WriteLine("  lobby: " + Describe(survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>().skins));
 }
+
+static string Describe(SkinDef[] skins) => string.Join(", ", skins.Select(s => $"{s.name} \"{Language.GetString(s.nameToken)}\""));

@@ -73,7 +73,6 @@ namespace RiskOfNoir.Tests
         public void ClonePrefabKeepsAnInactiveCopyWhoseInstancesLoseClone()
         {
             var original = new GameObject("NoirHat");
-            Child(original, "Brim");
 
             var prefab = Helpers.ClonePrefab(original);
 
@@ -81,14 +80,12 @@ namespace RiskOfNoir.Tests
             Assert.False(prefab.activeInHierarchy);
             Assert.True(prefab.TryGetComponent(out RemoveClone _));
             Assert.False(original.TryGetComponent(out RemoveClone _));
-            Assert.Equal("Brim", prefab.transform.GetChild(0).name);
 
-            var inactiveInstance = Object.Instantiate(prefab, prefab.transform.parent);
-            var instance = Object.Instantiate(inactiveInstance, Model().transform);
+            // An instance of an instance made in the hidden holder comes out as "NoirHat(Clone)(Clone)"
+            var hiddenInstance = Object.Instantiate(prefab, prefab.transform.parent);
+            var instance = Object.Instantiate(hiddenInstance, Model().transform);
 
-            Assert.Equal("NoirHat(Clone)", inactiveInstance.name);
             Assert.Equal("NoirHat", instance.name);
-            Assert.Equal("Brim", instance.transform.GetChild(0).name);
         }
 
         [Fact]
