@@ -220,8 +220,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount => children.Count;
-
         public Transform GetChild(int index) => children[index];
 
         // A path of child names, "a/b"
