@@ -101,6 +101,19 @@ namespace UnityEngine
                 gameObject.transform.parent = null;
         }
 
+        // The blank asset of type T named so, the same one each time it is asked of these assets
+        internal static T Blank<T>(Dictionary<(string, Type), Object> assets, string name) where T : Object
+        {
+            if (!assets.TryGetValue((name, typeof(T)), out var asset))
+            {
+                asset = Activator.CreateInstance<T>();
+                asset.name = name;
+                assets[(name, typeof(T))] = asset;
+            }
+
+            return (T)asset;
+        }
+
         // There are no scene loads here for an object to outlive
         public static void DontDestroyOnLoad(Object target)
         {
@@ -323,16 +336,7 @@ namespace UnityEngine
 
         public T LoadAsset<T>(string name) where T : Object
         {
-            if (!assetPaths.Contains(name))
-                return null;
-            if (!assets.TryGetValue((name, typeof(T)), out var asset))
-            {
-                asset = Activator.CreateInstance<T>();
-                asset.name = name;
-                assets[(name, typeof(T))] = asset;
-            }
-
-            return (T)asset;
+            return assetPaths.Contains(name) ? Blank<T>(assets, name) : null;
         }
     }
 }
@@ -376,19 +380,10 @@ namespace UnityEngine.AddressableAssets
     // The game's addressable assets: a blank one named by its key
     public static class Addressables
     {
-        private static readonly Dictionary<(object, Type), Object> assets = new Dictionary<(object, Type), Object>();
+        private static readonly Dictionary<(string, Type), Object> assets = new Dictionary<(string, Type), Object>();
 
-        public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key) where TObject : Object
-        {
-            if (!assets.TryGetValue((key, typeof(TObject)), out var asset))
-            {
-                asset = Activator.CreateInstance<TObject>();
-                asset.name = key.ToString();
-                assets[(key, typeof(TObject))] = asset;
-            }
-
-            return new AsyncOperationHandle<TObject>((TObject)asset);
-        }
+        public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key) where TObject : Object =>
+            new AsyncOperationHandle<TObject>(Object.Blank<TObject>(assets, key.ToString()));
     }
 }
 
