@@ -34,19 +34,21 @@ namespace RiskOfNoir.Tests
             bodyMesh.bones = new[] { armature.transform, hip.transform, spine.transform };
             hatMesh.bones = new[] { armature.transform };
 
-            var firstBone = Child(hip, "CoatBone");
+            // The component sits on a holder, not on an inserted bone
+            var coat = Child(hip, "Coat");
+            var firstBone = Child(coat, "CoatBone");
             var secondBone = Child(firstBone, "CoatTipBone");
-            firstBone.SetActive(false);
-            var insertBones = firstBone.AddComponent<InsertBones>();
+            coat.SetActive(false);
+            var insertBones = coat.AddComponent<InsertBones>();
             insertBones.afterPath = "Armature/Hip";
             insertBones.rendererPaths = new List<string> { "BodyMesh", "HatMesh", "NoSuchMesh" };
             insertBones.newBones = new List<Transform> { firstBone.transform, secondBone.transform };
-            firstBone.SetActive(true);
+            coat.SetActive(true);
 
             Assert.Equal(new[] { armature.transform, hip.transform, firstBone.transform, secondBone.transform, spine.transform }, bodyMesh.bones);
             Assert.Equal(new[] { armature.transform }, hatMesh.bones);
 
-            Object.Destroy(firstBone);
+            Object.Destroy(coat);
 
             Assert.Equal(new[] { armature.transform, hip.transform, spine.transform }, bodyMesh.bones);
             Assert.Equal(new[] { armature.transform }, hatMesh.bones);

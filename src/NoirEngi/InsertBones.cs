@@ -46,7 +46,7 @@ namespace RiskOfNoir
 					continue;
 
 				var bones = renderer.bones;
-				var index = System.Array.IndexOf(bones, transform);
+				var index = System.Array.IndexOf(bones, newBones[0]);
 
 				System.Array.Copy(bones, index + newBones.Count, bones, index, bones.Length - index - newBones.Count);
 				System.Array.Resize(ref bones, bones.Length - newBones.Count);
