@@ -14,7 +14,7 @@ namespace RiskOfNoir
     {
         private static void AddEngiTurretBodyNoirEngiTurretSkin()
         {
-            if (!(NoirEngiTurretEnabledConfig.Value))
+            if (!NoirEngiTurretEnabledConfig.Value)
             {
                 return;
             }
@@ -30,14 +30,14 @@ namespace RiskOfNoir
             try
             {
                 var modelLocator = EngiTurretBody.GetComponent<ModelLocator>();
-                if (!(bool)modelLocator)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
                 GameObject modelObject = modelLocator.modelTransform.gameObject;
                 var skinController = modelObject ? modelObject.GetComponent<ModelSkinController>() : null;
-                if (!(bool)skinController)
+                if (!skinController)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
@@ -77,14 +77,14 @@ namespace RiskOfNoir
             try
             {
                 var survivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == EngiTurretBody);
-                if (!(bool)survivorDef)
+                if (!survivorDef)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
                     return;
                 }
 
                 var skinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
-                if (!(bool)skinController)
+                if (!skinController)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
@@ -204,7 +204,7 @@ namespace RiskOfNoir
         }
         private static void AddEngiWalkerTurretBodyNoirEngiWalkerTurretSkin()
         {
-            if (!(NoirEngiWalkerTurretEnabledConfig.Value))
+            if (!NoirEngiWalkerTurretEnabledConfig.Value)
             {
                 return;
             }
@@ -220,14 +220,14 @@ namespace RiskOfNoir
             try
             {
                 var modelLocator = EngiWalkerTurretBody.GetComponent<ModelLocator>();
-                if (!(bool)modelLocator)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
                 GameObject modelObject = modelLocator.modelTransform.gameObject;
                 var skinController = modelObject ? modelObject.GetComponent<ModelSkinController>() : null;
-                if (!(bool)skinController)
+                if (!skinController)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
@@ -267,14 +267,14 @@ namespace RiskOfNoir
             try
             {
                 var survivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == EngiWalkerTurretBody);
-                if (!(bool)survivorDef)
+                if (!survivorDef)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
                     return;
                 }
 
                 var skinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
-                if (!(bool)skinController)
+                if (!skinController)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
@@ -422,7 +422,7 @@ namespace RiskOfNoir
         }
         private static void AddHuntressBodyNoirHuntressSkin()
         {
-            if (!(NoirHuntressEnabledConfig.Value))
+            if (!NoirHuntressEnabledConfig.Value)
             {
                 return;
             }
@@ -438,14 +438,14 @@ namespace RiskOfNoir
             try
             {
                 var modelLocator = HuntressBody.GetComponent<ModelLocator>();
-                if (!(bool)modelLocator)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
                 GameObject modelObject = modelLocator.modelTransform.gameObject;
                 var skinController = modelObject ? modelObject.GetComponent<ModelSkinController>() : null;
-                if (!(bool)skinController)
+                if (!skinController)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
@@ -485,14 +485,14 @@ namespace RiskOfNoir
             try
             {
                 var survivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == HuntressBody);
-                if (!(bool)survivorDef)
+                if (!survivorDef)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
                     return;
                 }
 
                 var skinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
-                if (!(bool)skinController)
+                if (!skinController)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
@@ -626,7 +626,7 @@ namespace RiskOfNoir
         }
         private static void AddRailgunnerBodyNoirRailgunnerSkin()
         {
-            if (!(NoirRailgunnerEnabledConfig.Value))
+            if (!NoirRailgunnerEnabledConfig.Value)
             {
                 return;
             }
@@ -642,14 +642,14 @@ namespace RiskOfNoir
             try
             {
                 var modelLocator = RailgunnerBody.GetComponent<ModelLocator>();
-                if (!(bool)modelLocator)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
                 GameObject modelObject = modelLocator.modelTransform.gameObject;
                 var skinController = modelObject ? modelObject.GetComponent<ModelSkinController>() : null;
-                if (!(bool)skinController)
+                if (!skinController)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
@@ -689,14 +689,14 @@ namespace RiskOfNoir
             try
             {
                 var survivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == RailgunnerBody);
-                if (!(bool)survivorDef)
+                if (!survivorDef)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
                     return;
                 }
 
                 var skinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
-                if (!(bool)skinController)
+                if (!skinController)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
@@ -830,7 +830,7 @@ namespace RiskOfNoir
         }
         private static void AddMercBodyNoirMercSkin()
         {
-            if (!(NoirMercEnabledConfig.Value))
+            if (!NoirMercEnabledConfig.Value)
             {
                 return;
             }
@@ -846,14 +846,14 @@ namespace RiskOfNoir
             try
             {
                 var modelLocator = MercBody.GetComponent<ModelLocator>();
-                if (!(bool)modelLocator)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
                 GameObject modelObject = modelLocator.modelTransform.gameObject;
                 var skinController = modelObject ? modelObject.GetComponent<ModelSkinController>() : null;
-                if (!(bool)skinController)
+                if (!skinController)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
@@ -893,14 +893,14 @@ namespace RiskOfNoir
             try
             {
                 var survivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == MercBody);
-                if (!(bool)survivorDef)
+                if (!survivorDef)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
                     return;
                 }
 
                 var skinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
-                if (!(bool)skinController)
+                if (!skinController)
                 {
                     InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;

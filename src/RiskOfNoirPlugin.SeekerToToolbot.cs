@@ -44,7 +44,7 @@ namespace RiskOfNoir
 
             GameObject bodyPrefab = BodyCatalog.FindBodyPrefab(bodyName);
 
-            if (!(bool)bodyPrefab)
+            if (!bodyPrefab)
             {
                 InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin because \"{bodyName}\" doesn't exist");
                 return;
@@ -54,7 +54,7 @@ namespace RiskOfNoir
             {
                 ModelLocator modelLocator = bodyPrefab.GetComponent<ModelLocator>();
 
-                if (!(bool)modelLocator)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelLocator\" component");
                     return;
@@ -62,9 +62,9 @@ namespace RiskOfNoir
 
                 // LOGIC
                 GameObject mdl = modelLocator.modelTransform.gameObject;
-                ModelSkinController skinController = (bool)mdl ? mdl.GetComponent<ModelSkinController>() : null;
+                ModelSkinController skinController = mdl ? mdl.GetComponent<ModelSkinController>() : null;
 
-                if (!(bool)skinController)
+                if (!skinController)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelSkinController\" component");
                     return;
@@ -88,7 +88,7 @@ namespace RiskOfNoir
             {
                 SurvivorDef survivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == bodyPrefab);
 
-                if (!(bool)survivorDef)
+                if (!survivorDef)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" lobby skin to \"{bodyName}\" because SurvivorDef doesn't exist");
                     return;
@@ -96,7 +96,7 @@ namespace RiskOfNoir
 
                 ModelSkinController displaySkinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
 
-                if (!(bool)displaySkinController)
+                if (!displaySkinController)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" lobby skin to \"{bodyName}\" because it doesn't have \"ModelSkinController\" component");
                     return;
@@ -146,7 +146,7 @@ namespace RiskOfNoir
 
             GameObject bodyPrefab = BodyCatalog.FindBodyPrefab(bodyName);
 
-            if (!(bool)bodyPrefab)
+            if (!bodyPrefab)
             {
                 InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin because \"{bodyName}\" doesn't exist");
                 return;
@@ -156,7 +156,7 @@ namespace RiskOfNoir
             {
                 ModelLocator modelLocator = bodyPrefab.GetComponent<ModelLocator>();
 
-                if (!(bool)modelLocator)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelLocator\" component");
                     return;
@@ -164,9 +164,9 @@ namespace RiskOfNoir
 
                 // LOGIC
                 GameObject mdl = modelLocator.modelTransform.gameObject;
-                ModelSkinController skinController = (bool)mdl ? mdl.GetComponent<ModelSkinController>() : null;
+                ModelSkinController skinController = mdl ? mdl.GetComponent<ModelSkinController>() : null;
 
-                if (!(bool)skinController)
+                if (!skinController)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelSkinController\" component");
                     return;
@@ -190,7 +190,7 @@ namespace RiskOfNoir
             {
                 SurvivorDef survivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == bodyPrefab);
 
-                if (!(bool)survivorDef)
+                if (!survivorDef)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" lobby skin to \"{bodyName}\" because SurvivorDef doesn't exist");
                     return;
@@ -198,7 +198,7 @@ namespace RiskOfNoir
 
                 ModelSkinController displaySkinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
 
-                if (!(bool)displaySkinController)
+                if (!displaySkinController)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" lobby skin to \"{bodyName}\" because it doesn't have \"ModelSkinController\" component");
                     return;
@@ -357,7 +357,7 @@ namespace RiskOfNoir
 
             GameObject bodyPrefab = BodyCatalog.FindBodyPrefab(bodyName);
 
-            if (!(bool)bodyPrefab)
+            if (!bodyPrefab)
             {
                 InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin because \"{bodyName}\" doesn't exist");
                 return;
@@ -367,7 +367,7 @@ namespace RiskOfNoir
             {
                 ModelLocator modelLocator = bodyPrefab.GetComponent<ModelLocator>();
 
-                if (!(bool)modelLocator)
+                if (!modelLocator)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelLocator\" component");
                     return;
@@ -375,9 +375,9 @@ namespace RiskOfNoir
 
                 // LOGIC
                 GameObject mdl = modelLocator.modelTransform.gameObject;
-                ModelSkinController skinController = (bool)mdl ? mdl.GetComponent<ModelSkinController>() : null;
+                ModelSkinController skinController = mdl ? mdl.GetComponent<ModelSkinController>() : null;
 
-                if (!(bool)skinController)
+                if (!skinController)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelSkinController\" component");
                     return;
@@ -401,7 +401,7 @@ namespace RiskOfNoir
             {
                 SurvivorDef survivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == bodyPrefab);
 
-                if (!(bool)survivorDef)
+                if (!survivorDef)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" lobby skin to \"{bodyName}\" because SurvivorDef doesn't exist");
                     return;
@@ -409,7 +409,7 @@ namespace RiskOfNoir
 
                 ModelSkinController displaySkinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
 
-                if (!(bool)displaySkinController)
+                if (!displaySkinController)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" lobby skin to \"{bodyName}\" because it doesn't have \"ModelSkinController\" component");
                     return;
