@@ -25,62 +25,48 @@ namespace RiskOfNoir
 			}
 			try
 			{
-				ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
-				if (!component)
+				ModelLocator modelLocator = bodyPrefab.GetComponent<ModelLocator>();
+				if (!modelLocator)
 				{
-					RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Concat(new string[]
-					{
-						"Failed to add \"",
-						skinName,
-						"\" skin to \"",
-						bodyName,
-						"\" because it doesn't have \"ModelLocator\" component"
-					}));
+					RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
 				}
 				else
 				{
-					GameObject gameObject = component.modelTransform.gameObject;
-					ModelSkinController modelSkinController = (gameObject ? gameObject.GetComponent<ModelSkinController>() : null);
-					if (!modelSkinController)
+					GameObject mdl = modelLocator.modelTransform.gameObject;
+					ModelSkinController skinController = (mdl ? mdl.GetComponent<ModelSkinController>() : null);
+					if (!skinController)
 					{
-						RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Concat(new string[]
-						{
-							"Failed to add \"",
-							skinName,
-							"\" skin to \"",
-							bodyName,
-							"\" because it doesn't have \"ModelSkinController\" component"
-						}));
+						RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
 					}
 					else
 					{
-						SkinDef item = RiskOfNoirPlugin.CreateCaptainBodyNoirCaptainSkin(gameObject, modelSkinController);
-						Array.Resize<SkinDef>(ref modelSkinController.skins, modelSkinController.skins.Length + 1);
-						modelSkinController.skins[modelSkinController.skins.Length - 1] = item;
+						SkinDef skin = RiskOfNoirPlugin.CreateCaptainBodyNoirCaptainSkin(mdl, skinController);
+						Array.Resize<SkinDef>(ref skinController.skins, skinController.skins.Length + 1);
+						skinController.skins[skinController.skins.Length - 1] = skin;
 					}
 				}
 			}
-			catch (FieldException ex)
+			catch (FieldException error)
 			{
-				ElementException ex2 = ex.InnerException as ElementException;
-				if (ex2 != null)
+				ElementException elementException = error.InnerException as ElementException;
+				if (elementException != null)
 				{
 					RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
-					RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Format("Field causing issue: {0}, element: {1}", ex.Message, ex2.Index));
-					RiskOfNoirPlugin.InstanceLogger.LogWarning(ex2.Message);
-					RiskOfNoirPlugin.InstanceLogger.LogError(ex.InnerException);
+					RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Format("Field causing issue: {0}, element: {1}", error.Message, elementException.Index));
+					RiskOfNoirPlugin.InstanceLogger.LogWarning(elementException.Message);
+					RiskOfNoirPlugin.InstanceLogger.LogError(error.InnerException);
 				}
 				else
 				{
 					RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
-					RiskOfNoirPlugin.InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
-					RiskOfNoirPlugin.InstanceLogger.LogError(ex.InnerException);
+					RiskOfNoirPlugin.InstanceLogger.LogWarning("Field causing issue: " + error.Message);
+					RiskOfNoirPlugin.InstanceLogger.LogError(error.InnerException);
 				}
 			}
-			catch (Exception exception)
+			catch (Exception error)
 			{
 				RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
-				RiskOfNoirPlugin.InstanceLogger.LogError(exception);
+				RiskOfNoirPlugin.InstanceLogger.LogError(error);
 			}
 			try
 			{
@@ -91,48 +77,40 @@ namespace RiskOfNoir
 				}
 				else
 				{
-					ModelSkinController modelSkinController2 = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
-					if (!modelSkinController2)
+					ModelSkinController skinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
+					if (!skinController)
 					{
-						RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Concat(new string[]
-						{
-							"Failed to add \"",
-							skinName,
-							"\" lobby skin to \"",
-							bodyName,
-							"\" because it doesn't have \"ModelSkinController\" component"
-						}));
+						RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
 					}
 					else
 					{
-						SkinDef item2 = RiskOfNoirPlugin.CreateCaptainBodyNoirCaptainSkin(modelSkinController2.gameObject, modelSkinController2);
-						Array.Resize<SkinDef>(ref modelSkinController2.skins, modelSkinController2.skins.Length + 1);
-						SkinDef[] skins = modelSkinController2.skins;
-						skins[skins.Length - 1] = item2;
+						SkinDef skin = RiskOfNoirPlugin.CreateCaptainBodyNoirCaptainSkin(skinController.gameObject, skinController);
+						Array.Resize<SkinDef>(ref skinController.skins, skinController.skins.Length + 1);
+						skinController.skins[skinController.skins.Length - 1] = skin;
 					}
 				}
 			}
-			catch (FieldException ex3)
+			catch (FieldException error)
 			{
-				ElementException ex4 = ex3.InnerException as ElementException;
-				if (ex4 != null)
+				ElementException elementException = error.InnerException as ElementException;
+				if (elementException != null)
 				{
 					RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
-					RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Format("Field causing issue: {0}, element: {1}", ex3.Message, ex4.Index));
-					RiskOfNoirPlugin.InstanceLogger.LogWarning(ex4.Message);
-					RiskOfNoirPlugin.InstanceLogger.LogError(ex3.InnerException);
+					RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Format("Field causing issue: {0}, element: {1}", error.Message, elementException.Index));
+					RiskOfNoirPlugin.InstanceLogger.LogWarning(elementException.Message);
+					RiskOfNoirPlugin.InstanceLogger.LogError(error.InnerException);
 				}
 				else
 				{
 					RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
-					RiskOfNoirPlugin.InstanceLogger.LogWarning("Field causing issue: " + ex3.Message);
-					RiskOfNoirPlugin.InstanceLogger.LogError(ex3.InnerException);
+					RiskOfNoirPlugin.InstanceLogger.LogWarning("Field causing issue: " + error.Message);
+					RiskOfNoirPlugin.InstanceLogger.LogError(error.InnerException);
 				}
 			}
-			catch (Exception exception2)
+			catch (Exception error)
 			{
 				RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
-				RiskOfNoirPlugin.InstanceLogger.LogError(exception2);
+				RiskOfNoirPlugin.InstanceLogger.LogError(error);
 			}
 		}
 
@@ -238,62 +216,48 @@ namespace RiskOfNoir
 			}
 			try
 			{
-				ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
-				if (!component)
+				ModelLocator modelLocator = bodyPrefab.GetComponent<ModelLocator>();
+				if (!modelLocator)
 				{
-					RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Concat(new string[]
-					{
-						"Failed to add \"",
-						skinName,
-						"\" skin to \"",
-						bodyName,
-						"\" because it doesn't have \"ModelLocator\" component"
-					}));
+					RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
 				}
 				else
 				{
-					GameObject gameObject = component.modelTransform.gameObject;
-					ModelSkinController modelSkinController = (gameObject ? gameObject.GetComponent<ModelSkinController>() : null);
-					if (!modelSkinController)
+					GameObject mdl = modelLocator.modelTransform.gameObject;
+					ModelSkinController skinController = (mdl ? mdl.GetComponent<ModelSkinController>() : null);
+					if (!skinController)
 					{
-						RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Concat(new string[]
-						{
-							"Failed to add \"",
-							skinName,
-							"\" skin to \"",
-							bodyName,
-							"\" because it doesn't have \"ModelSkinController\" component"
-						}));
+						RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
 					}
 					else
 					{
-						SkinDef item = RiskOfNoirPlugin.CreateLoaderBodyNoirLoaderSkin(gameObject, modelSkinController);
-						Array.Resize<SkinDef>(ref modelSkinController.skins, modelSkinController.skins.Length + 1);
-						modelSkinController.skins[modelSkinController.skins.Length - 1] = item;
+						SkinDef skin = RiskOfNoirPlugin.CreateLoaderBodyNoirLoaderSkin(mdl, skinController);
+						Array.Resize<SkinDef>(ref skinController.skins, skinController.skins.Length + 1);
+						skinController.skins[skinController.skins.Length - 1] = skin;
 					}
 				}
 			}
-			catch (FieldException ex)
+			catch (FieldException error)
 			{
-				ElementException ex2 = ex.InnerException as ElementException;
-				if (ex2 != null)
+				ElementException elementException = error.InnerException as ElementException;
+				if (elementException != null)
 				{
 					RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
-					RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Format("Field causing issue: {0}, element: {1}", ex.Message, ex2.Index));
-					RiskOfNoirPlugin.InstanceLogger.LogWarning(ex2.Message);
-					RiskOfNoirPlugin.InstanceLogger.LogError(ex.InnerException);
+					RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Format("Field causing issue: {0}, element: {1}", error.Message, elementException.Index));
+					RiskOfNoirPlugin.InstanceLogger.LogWarning(elementException.Message);
+					RiskOfNoirPlugin.InstanceLogger.LogError(error.InnerException);
 				}
 				else
 				{
 					RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
-					RiskOfNoirPlugin.InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
-					RiskOfNoirPlugin.InstanceLogger.LogError(ex.InnerException);
+					RiskOfNoirPlugin.InstanceLogger.LogWarning("Field causing issue: " + error.Message);
+					RiskOfNoirPlugin.InstanceLogger.LogError(error.InnerException);
 				}
 			}
-			catch (Exception exception)
+			catch (Exception error)
 			{
 				RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
-				RiskOfNoirPlugin.InstanceLogger.LogError(exception);
+				RiskOfNoirPlugin.InstanceLogger.LogError(error);
 			}
 			try
 			{
@@ -304,48 +268,40 @@ namespace RiskOfNoir
 				}
 				else
 				{
-					ModelSkinController modelSkinController2 = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
-					if (!modelSkinController2)
+					ModelSkinController skinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
+					if (!skinController)
 					{
-						RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Concat(new string[]
-						{
-							"Failed to add \"",
-							skinName,
-							"\" lobby skin to \"",
-							bodyName,
-							"\" because it doesn't have \"ModelSkinController\" component"
-						}));
+						RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
 					}
 					else
 					{
-						SkinDef item2 = RiskOfNoirPlugin.CreateLoaderBodyNoirLoaderSkin(modelSkinController2.gameObject, modelSkinController2);
-						Array.Resize<SkinDef>(ref modelSkinController2.skins, modelSkinController2.skins.Length + 1);
-						SkinDef[] skins = modelSkinController2.skins;
-						skins[skins.Length - 1] = item2;
+						SkinDef skin = RiskOfNoirPlugin.CreateLoaderBodyNoirLoaderSkin(skinController.gameObject, skinController);
+						Array.Resize<SkinDef>(ref skinController.skins, skinController.skins.Length + 1);
+						skinController.skins[skinController.skins.Length - 1] = skin;
 					}
 				}
 			}
-			catch (FieldException ex3)
+			catch (FieldException error)
 			{
-				ElementException ex4 = ex3.InnerException as ElementException;
-				if (ex4 != null)
+				ElementException elementException = error.InnerException as ElementException;
+				if (elementException != null)
 				{
 					RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
-					RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Format("Field causing issue: {0}, element: {1}", ex3.Message, ex4.Index));
-					RiskOfNoirPlugin.InstanceLogger.LogWarning(ex4.Message);
-					RiskOfNoirPlugin.InstanceLogger.LogError(ex3.InnerException);
+					RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Format("Field causing issue: {0}, element: {1}", error.Message, elementException.Index));
+					RiskOfNoirPlugin.InstanceLogger.LogWarning(elementException.Message);
+					RiskOfNoirPlugin.InstanceLogger.LogError(error.InnerException);
 				}
 				else
 				{
 					RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
-					RiskOfNoirPlugin.InstanceLogger.LogWarning("Field causing issue: " + ex3.Message);
-					RiskOfNoirPlugin.InstanceLogger.LogError(ex3.InnerException);
+					RiskOfNoirPlugin.InstanceLogger.LogWarning("Field causing issue: " + error.Message);
+					RiskOfNoirPlugin.InstanceLogger.LogError(error.InnerException);
 				}
 			}
-			catch (Exception exception2)
+			catch (Exception error)
 			{
 				RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
-				RiskOfNoirPlugin.InstanceLogger.LogError(exception2);
+				RiskOfNoirPlugin.InstanceLogger.LogError(error);
 			}
 		}
 
@@ -463,62 +419,48 @@ namespace RiskOfNoir
 			}
 			try
 			{
-				ModelLocator component = bodyPrefab.GetComponent<ModelLocator>();
-				if (!component)
+				ModelLocator modelLocator = bodyPrefab.GetComponent<ModelLocator>();
+				if (!modelLocator)
 				{
-					RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Concat(new string[]
-					{
-						"Failed to add \"",
-						skinName,
-						"\" skin to \"",
-						bodyName,
-						"\" because it doesn't have \"ModelLocator\" component"
-					}));
+					RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
 				}
 				else
 				{
-					GameObject gameObject = component.modelTransform.gameObject;
-					ModelSkinController modelSkinController = (gameObject ? gameObject.GetComponent<ModelSkinController>() : null);
-					if (!modelSkinController)
+					GameObject mdl = modelLocator.modelTransform.gameObject;
+					ModelSkinController skinController = (mdl ? mdl.GetComponent<ModelSkinController>() : null);
+					if (!skinController)
 					{
-						RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Concat(new string[]
-						{
-							"Failed to add \"",
-							skinName,
-							"\" skin to \"",
-							bodyName,
-							"\" because it doesn't have \"ModelSkinController\" component"
-						}));
+						RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
 					}
 					else
 					{
-						SkinDef item = RiskOfNoirPlugin.CreateVoidSurvivorBodyNoirVoidFiendSkin(gameObject, modelSkinController);
-						Array.Resize<SkinDef>(ref modelSkinController.skins, modelSkinController.skins.Length + 1);
-						modelSkinController.skins[modelSkinController.skins.Length - 1] = item;
+						SkinDef skin = RiskOfNoirPlugin.CreateVoidSurvivorBodyNoirVoidFiendSkin(mdl, skinController);
+						Array.Resize<SkinDef>(ref skinController.skins, skinController.skins.Length + 1);
+						skinController.skins[skinController.skins.Length - 1] = skin;
 					}
 				}
 			}
-			catch (FieldException ex)
+			catch (FieldException error)
 			{
-				ElementException ex2 = ex.InnerException as ElementException;
-				if (ex2 != null)
+				ElementException elementException = error.InnerException as ElementException;
+				if (elementException != null)
 				{
 					RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
-					RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Format("Field causing issue: {0}, element: {1}", ex.Message, ex2.Index));
-					RiskOfNoirPlugin.InstanceLogger.LogWarning(ex2.Message);
-					RiskOfNoirPlugin.InstanceLogger.LogError(ex.InnerException);
+					RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Format("Field causing issue: {0}, element: {1}", error.Message, elementException.Index));
+					RiskOfNoirPlugin.InstanceLogger.LogWarning(elementException.Message);
+					RiskOfNoirPlugin.InstanceLogger.LogError(error.InnerException);
 				}
 				else
 				{
 					RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
-					RiskOfNoirPlugin.InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
-					RiskOfNoirPlugin.InstanceLogger.LogError(ex.InnerException);
+					RiskOfNoirPlugin.InstanceLogger.LogWarning("Field causing issue: " + error.Message);
+					RiskOfNoirPlugin.InstanceLogger.LogError(error.InnerException);
 				}
 			}
-			catch (Exception exception)
+			catch (Exception error)
 			{
 				RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
-				RiskOfNoirPlugin.InstanceLogger.LogError(exception);
+				RiskOfNoirPlugin.InstanceLogger.LogError(error);
 			}
 			try
 			{
@@ -529,48 +471,40 @@ namespace RiskOfNoir
 				}
 				else
 				{
-					ModelSkinController modelSkinController2 = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
-					if (!modelSkinController2)
+					ModelSkinController skinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
+					if (!skinController)
 					{
-						RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Concat(new string[]
-						{
-							"Failed to add \"",
-							skinName,
-							"\" lobby skin to \"",
-							bodyName,
-							"\" because it doesn't have \"ModelSkinController\" component"
-						}));
+						RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
 					}
 					else
 					{
-						SkinDef item2 = RiskOfNoirPlugin.CreateVoidSurvivorBodyNoirVoidFiendSkin(modelSkinController2.gameObject, modelSkinController2);
-						Array.Resize<SkinDef>(ref modelSkinController2.skins, modelSkinController2.skins.Length + 1);
-						SkinDef[] skins = modelSkinController2.skins;
-						skins[skins.Length - 1] = item2;
+						SkinDef skin = RiskOfNoirPlugin.CreateVoidSurvivorBodyNoirVoidFiendSkin(skinController.gameObject, skinController);
+						Array.Resize<SkinDef>(ref skinController.skins, skinController.skins.Length + 1);
+						skinController.skins[skinController.skins.Length - 1] = skin;
 					}
 				}
 			}
-			catch (FieldException ex3)
+			catch (FieldException error)
 			{
-				ElementException ex4 = ex3.InnerException as ElementException;
-				if (ex4 != null)
+				ElementException elementException = error.InnerException as ElementException;
+				if (elementException != null)
 				{
 					RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
-					RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Format("Field causing issue: {0}, element: {1}", ex3.Message, ex4.Index));
-					RiskOfNoirPlugin.InstanceLogger.LogWarning(ex4.Message);
-					RiskOfNoirPlugin.InstanceLogger.LogError(ex3.InnerException);
+					RiskOfNoirPlugin.InstanceLogger.LogWarning(string.Format("Field causing issue: {0}, element: {1}", error.Message, elementException.Index));
+					RiskOfNoirPlugin.InstanceLogger.LogWarning(elementException.Message);
+					RiskOfNoirPlugin.InstanceLogger.LogError(error.InnerException);
 				}
 				else
 				{
 					RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
-					RiskOfNoirPlugin.InstanceLogger.LogWarning("Field causing issue: " + ex3.Message);
-					RiskOfNoirPlugin.InstanceLogger.LogError(ex3.InnerException);
+					RiskOfNoirPlugin.InstanceLogger.LogWarning("Field causing issue: " + error.Message);
+					RiskOfNoirPlugin.InstanceLogger.LogError(error.InnerException);
 				}
 			}
-			catch (Exception exception2)
+			catch (Exception error)
 			{
 				RiskOfNoirPlugin.InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
-				RiskOfNoirPlugin.InstanceLogger.LogError(exception2);
+				RiskOfNoirPlugin.InstanceLogger.LogError(error);
 			}
 		}
 	}
