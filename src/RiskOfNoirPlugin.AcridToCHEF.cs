@@ -118,13 +118,13 @@ namespace RiskOfNoir
 
             try
             {
-                if (!bodyPrefab.TryGetComponent(out ModelLocator component))
+                if (!bodyPrefab.TryGetComponent(out ModelLocator modelLocator))
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
 
-                GameObject mdl = component.modelTransform.gameObject;
+                GameObject mdl = modelLocator.modelTransform.gameObject;
                 if (!mdl || !mdl.TryGetComponent(out ModelSkinController skinController))
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelSkinController\" component");
@@ -138,11 +138,11 @@ namespace RiskOfNoir
             }
             catch (FieldException ex)
             {
-                if (ex.InnerException is ElementException exception)
+                if (ex.InnerException is ElementException elementException)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\"");
-                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {exception.Index}");
-                    InstanceLogger.LogWarning(exception.Message);
+                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
+                    InstanceLogger.LogWarning(elementException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
@@ -181,11 +181,11 @@ namespace RiskOfNoir
             }
             catch (FieldException ex)
             {
-                if (ex.InnerException is ElementException exception)
+                if (ex.InnerException is ElementException elementException)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" lobby skin to \"{bodyName}\"");
-                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {exception.Index}");
-                    InstanceLogger.LogWarning(exception.Message);
+                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
+                    InstanceLogger.LogWarning(elementException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
@@ -347,13 +347,13 @@ namespace RiskOfNoir
 
             try
             {
-                if (!bodyPrefab.TryGetComponent(out ModelLocator component))
+                if (!bodyPrefab.TryGetComponent(out ModelLocator modelLocator))
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
 
-                GameObject mdl = component.modelTransform.gameObject;
+                GameObject mdl = modelLocator.modelTransform.gameObject;
                 if (!mdl || !mdl.TryGetComponent(out ModelSkinController skinController))
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelSkinController\" component");
@@ -367,11 +367,11 @@ namespace RiskOfNoir
             }
             catch (FieldException ex)
             {
-                if (ex.InnerException is ElementException exception)
+                if (ex.InnerException is ElementException elementException)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\"");
-                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {exception.Index}");
-                    InstanceLogger.LogWarning(exception.Message);
+                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
+                    InstanceLogger.LogWarning(elementException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
@@ -410,11 +410,11 @@ namespace RiskOfNoir
             }
             catch (FieldException ex)
             {
-                if (ex.InnerException is ElementException exception)
+                if (ex.InnerException is ElementException elementException)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" lobby skin to \"{bodyName}\"");
-                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {exception.Index}");
-                    InstanceLogger.LogWarning(exception.Message);
+                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
+                    InstanceLogger.LogWarning(elementException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else

@@ -217,15 +217,15 @@ namespace RiskOfNoir
                 return;
             }
 
-            const string MODNAME = "NoirBandit";
+            const string skinName = "NoirBandit";
 
-            const string TARGETNAME = "Bandit2Body";
+            const string bodyName = "Bandit2Body";
 
-            GameObject? bodyPrefab = BodyCatalog.FindBodyPrefab(TARGETNAME);
+            GameObject? bodyPrefab = BodyCatalog.FindBodyPrefab(bodyName);
 
             if (!bodyPrefab)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + MODNAME + "\" skin because \"" + TARGETNAME + "\" doesn't exist");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin because \"" + bodyName + "\" doesn't exist");
                 return;
             }
 
@@ -233,14 +233,14 @@ namespace RiskOfNoir
             {
                 if (!bodyPrefab.GetComponent<ModelLocator>())
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + MODNAME + "\" skin to \"" + TARGETNAME + "\" because it doesn't have \"ModelLocator\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
                 var modelLocator = bodyPrefab.GetComponent<ModelLocator>();
                 var modelSkinController = modelLocator.modelTransform.gameObject.GetComponent<ModelSkinController>();
                 if (!modelSkinController)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + MODNAME + "\" skin to \"" + TARGETNAME + "\" because it doesn't have \"ModelSkinController\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
                 var model = modelLocator.modelTransform.gameObject;
@@ -250,23 +250,23 @@ namespace RiskOfNoir
             }
             catch (FieldException e)
             {
-                if (e.InnerException is ElementException ee)
+                if (e.InnerException is ElementException elementException)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + MODNAME + "\" skin to \"" + TARGETNAME + "\"");
-                    InstanceLogger.LogWarning($"Field causing issue: {e.Message}, element: {ee.Index}");
-                    InstanceLogger.LogWarning(ee.Message);
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning($"Field causing issue: {e.Message}, element: {elementException.Index}");
+                    InstanceLogger.LogWarning(elementException.Message);
                     InstanceLogger.LogError(e.InnerException);
                 }
                 else
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + MODNAME + "\" skin to \"" + TARGETNAME + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning($"Field causing issue: {e.Message}");
                     InstanceLogger.LogError(e.InnerException);
                 }
             }
             catch (Exception e)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + MODNAME + "\" skin to \"" + TARGETNAME + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                 InstanceLogger.LogError(e);
             }
 
@@ -278,7 +278,7 @@ namespace RiskOfNoir
 
                 if (!survivorDef)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + MODNAME + "\" lobby skin to \"" + TARGETNAME + "\" because SurvivorDef doesn't exist");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
                     return;
                 }
 
@@ -286,7 +286,7 @@ namespace RiskOfNoir
 
                 if (!modelSkinController)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + MODNAME + "\" lobby skin to \"" + TARGETNAME + "\" because it doesn't have \"ModelSkinController\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
 
@@ -296,22 +296,22 @@ namespace RiskOfNoir
             }
             catch (FieldException e)
             {
-                if (e.InnerException is ElementException ee)
+                if (e.InnerException is ElementException elementException)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + MODNAME + "\" lobby skin to \"" + TARGETNAME + "\"");
-                    InstanceLogger.LogWarning($"Field causing issue: {e.Message}, element: {ee.Index}");
-                    InstanceLogger.LogWarning(ee.Message);
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning($"Field causing issue: {e.Message}, element: {elementException.Index}");
+                    InstanceLogger.LogWarning(elementException.Message);
                     InstanceLogger.LogError(e.InnerException);
                     return;
                 }
-                InstanceLogger.LogWarning("Failed to add \"" + MODNAME + "\" lobby skin to \"" + TARGETNAME + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                 InstanceLogger.LogWarning($"Field causing issue: {e.Message}");
                 InstanceLogger.LogError(e.InnerException);
                 return;
             }
             catch (Exception e)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + MODNAME + "\" lobby skin to \"" + TARGETNAME + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                 InstanceLogger.LogError(e);
                 return;
             }

@@ -167,11 +167,11 @@ namespace RiskOfNoir
             }
             catch (FieldException ex)
             {
-                if (ex.InnerException is ElementException eex)
+                if (ex.InnerException is ElementException elementException)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\"");
-                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {eex.Index}");
-                    InstanceLogger.LogWarning(eex.Message);
+                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
+                    InstanceLogger.LogWarning(elementException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
@@ -217,11 +217,11 @@ namespace RiskOfNoir
             }
             catch (FieldException ex)
             {
-                if (ex.InnerException is ElementException eex)
+                if (ex.InnerException is ElementException elementException)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" lobby skin to \"{bodyName}\"");
-                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {eex.Index}");
-                    InstanceLogger.LogWarning(eex.Message);
+                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
+                    InstanceLogger.LogWarning(elementException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
@@ -418,11 +418,11 @@ namespace RiskOfNoir
             }
             catch (FieldException ex)
             {
-                if (ex.InnerException is ElementException eex)
+                if (ex.InnerException is ElementException elementException)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\"");
-                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {eex.Index}");
-                    InstanceLogger.LogWarning(eex.Message);
+                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
+                    InstanceLogger.LogWarning(elementException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
@@ -468,11 +468,11 @@ namespace RiskOfNoir
             }
             catch (FieldException ex)
             {
-                if (ex.InnerException is ElementException eex)
+                if (ex.InnerException is ElementException elementException)
                 {
                     InstanceLogger.LogWarning($"Failed to add \"{skinName}\" lobby skin to \"{bodyName}\"");
-                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {eex.Index}");
-                    InstanceLogger.LogWarning(eex.Message);
+                    InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
+                    InstanceLogger.LogWarning(elementException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else

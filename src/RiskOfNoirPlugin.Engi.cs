@@ -19,100 +19,100 @@ namespace RiskOfNoir
             if (!NoirEngiEnabledConfig.Value)
                 return;
             
-            var SurvivorName = "EngiBody";
-            var SkinName = "NoirEngi";
+            var bodyName = "EngiBody";
+            var skinName = "NoirEngi";
             
-            var BodyPrefab = BodyCatalog.FindBodyPrefab(SurvivorName);
-            if (!BodyPrefab)
+            var bodyPrefab = BodyCatalog.FindBodyPrefab(bodyName);
+            if (!bodyPrefab)
             {
-                InstanceLogger.LogWarning($"Failed to add \"{SkinName}\" skin because \"{SurvivorName}\" doesn't exist");
+                InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin because \"{bodyName}\" doesn't exist");
                 return;
             }
 
             try
             {
-                var ModelLocator = BodyPrefab.GetComponent<ModelLocator>();
-                if (!ModelLocator)
+                var modelLocator = bodyPrefab.GetComponent<ModelLocator>();
+                if (!modelLocator)
                 {
-                    InstanceLogger.LogWarning($"Failed to add \"{SkinName}\" skin to \"{SurvivorName}\" because it doesn't have \"ModelLocator\" component");
+                    InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
 
-                var ModelObject = ModelLocator.modelTransform.gameObject;
-                var ModelSkinController = ModelObject ? ModelObject.GetComponent<ModelSkinController>() : null;
-                if (!ModelSkinController)
+                var modelObject = modelLocator.modelTransform.gameObject;
+                var skinController = modelObject ? modelObject.GetComponent<ModelSkinController>() : null;
+                if (!skinController)
                 {
-                    InstanceLogger.LogWarning($"Failed to add \"{SkinName}\" skin to \"{SurvivorName}\" because it doesn't have \"ModelSkinController\" component");
+                    InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
 
-                var NoirSkinDef = CreateEngiBodyNoirEngiSkin(ModelObject, ModelSkinController);
+                var skin = CreateEngiBodyNoirEngiSkin(modelObject, skinController);
             
-                Array.Resize(ref ModelSkinController.skins, ModelSkinController.skins.Length + 1);
-                ModelSkinController.skins[ModelSkinController.skins.Length - 1] = NoirSkinDef;
+                Array.Resize(ref skinController.skins, skinController.skins.Length + 1);
+                skinController.skins[skinController.skins.Length - 1] = skin;
             }
             catch (FieldException e)
             {
                 if (e.InnerException is ElementException elementException)
                 {
-                    InstanceLogger.LogWarning($"Failed to add \"{SkinName}\" skin to \"{SurvivorName}\"");
+                    InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\"");
                     InstanceLogger.LogWarning($"Field causing issue: {e.Message}, element: {elementException.Index}");
                     InstanceLogger.LogWarning(elementException.Message);
                     InstanceLogger.LogError(e.InnerException); 
                 }
                 else
                 {
-                    InstanceLogger.LogWarning($"Failed to add \"{SkinName}\" skin to \"{SurvivorName}\"");
+                    InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\"");
                     InstanceLogger.LogWarning("Field causing issue: " + e.Message);
                     InstanceLogger.LogError(e.InnerException); 
                 }
             }
             catch (Exception e)
             {
-                InstanceLogger.LogWarning($"Failed to add \"{SkinName}\" skin to \"{SurvivorName}\"");
+                InstanceLogger.LogWarning($"Failed to add \"{skinName}\" skin to \"{bodyName}\"");
                 InstanceLogger.LogError(e); 
             }
             
             try
             {
-                var SurvivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == BodyPrefab);
-                if (!SurvivorDef)
+                var survivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == bodyPrefab);
+                if (!survivorDef)
                 {
-                    InstanceLogger.LogWarning($"Failed to add \"{SkinName}\" lobby skin to \"{SurvivorName}\" because SurvivorDef doesn't exist");
+                    InstanceLogger.LogWarning($"Failed to add \"{skinName}\" lobby skin to \"{bodyName}\" because SurvivorDef doesn't exist");
                     return;
                 }
                 
-                var LobbyModelSkinController = SurvivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
-                if (!LobbyModelSkinController)
+                var lobbySkinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
+                if (!lobbySkinController)
                 {
-                    InstanceLogger.LogWarning($"Failed to add \"{SkinName}\" lobby skin to \"{SurvivorName}\" because it doesn't have \"ModelSkinController\" component");
+                    InstanceLogger.LogWarning($"Failed to add \"{skinName}\" lobby skin to \"{bodyName}\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
                 
-                var LobbyNoirSkinDef = CreateEngiBodyNoirEngiSkin(LobbyModelSkinController.gameObject, LobbyModelSkinController);
+                var lobbySkin = CreateEngiBodyNoirEngiSkin(lobbySkinController.gameObject, lobbySkinController);
             
-                Array.Resize(ref LobbyModelSkinController.skins, LobbyModelSkinController.skins.Length + 1);
-                LobbyModelSkinController.skins[LobbyModelSkinController.skins.Length - 1] = LobbyNoirSkinDef;
+                Array.Resize(ref lobbySkinController.skins, lobbySkinController.skins.Length + 1);
+                lobbySkinController.skins[lobbySkinController.skins.Length - 1] = lobbySkin;
             }
             catch (FieldException e)
             {
                 if (e.InnerException is ElementException elementException)
                 {
-                    InstanceLogger.LogWarning($"Failed to add \"{SkinName}\" lobby skin to \"{SurvivorName}\"");
+                    InstanceLogger.LogWarning($"Failed to add \"{skinName}\" lobby skin to \"{bodyName}\"");
                     InstanceLogger.LogWarning($"Field causing issue: {e.Message}, element: {elementException.Index}");
                     InstanceLogger.LogWarning(elementException.Message);
                     InstanceLogger.LogError(e.InnerException); 
                 }
                 else
                 {
-                    InstanceLogger.LogWarning($"Failed to add \"{SkinName}\" lobby skin to \"{SurvivorName}\"");
+                    InstanceLogger.LogWarning($"Failed to add \"{skinName}\" lobby skin to \"{bodyName}\"");
                     InstanceLogger.LogWarning("Field causing issue: " + e.Message);
                     InstanceLogger.LogError(e.InnerException); 
                 }
             }
             catch (Exception e)
             {
-                InstanceLogger.LogWarning($"Failed to add \"{SkinName}\" lobby skin to \"{SurvivorName}\"");
+                InstanceLogger.LogWarning($"Failed to add \"{skinName}\" lobby skin to \"{bodyName}\"");
                 InstanceLogger.LogError(e); 
             }
         }

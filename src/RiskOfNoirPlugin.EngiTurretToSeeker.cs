@@ -19,11 +19,11 @@ namespace RiskOfNoir
                 return;
             }
             string bodyName = "EngiTurretBody";
-            string name = "NoirEngiTurret";
+            string skinName = "NoirEngiTurret";
             GameObject EngiTurretBody = BodyCatalog.FindBodyPrefab(bodyName);
             if (!EngiTurretBody)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin because \"" + bodyName + "\" doesn't exist");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin because \"" + bodyName + "\" doesn't exist");
                 return;
             }
 
@@ -32,14 +32,14 @@ namespace RiskOfNoir
                 var modelLocator = EngiTurretBody.GetComponent<ModelLocator>();
                 if (!modelLocator)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
                 GameObject modelObject = modelLocator.modelTransform.gameObject;
                 var skinController = modelObject ? modelObject.GetComponent<ModelSkinController>() : null;
                 if (!skinController)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
 
@@ -54,21 +54,21 @@ namespace RiskOfNoir
             {
                 if (ex.InnerException is ElementException elementException)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
                     InstanceLogger.LogWarning(ex.InnerException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
             }
             catch (Exception ex)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                 InstanceLogger.LogError(ex);
             }
 
@@ -79,14 +79,14 @@ namespace RiskOfNoir
                 var survivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == EngiTurretBody);
                 if (!survivorDef)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
                     return;
                 }
 
                 var skinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
                 if (!skinController)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
 
@@ -101,21 +101,21 @@ namespace RiskOfNoir
             {
                 if (ex.InnerException is ElementException elementException)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
                     InstanceLogger.LogWarning(ex.InnerException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
             }
             catch (Exception ex)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                 InstanceLogger.LogError(ex);
             }
         }
@@ -209,11 +209,11 @@ namespace RiskOfNoir
                 return;
             }
             string bodyName = "EngiWalkerTurretBody";
-            string name = "NoirEngiWalkerTurret";
+            string skinName = "NoirEngiWalkerTurret";
             GameObject EngiWalkerTurretBody = BodyCatalog.FindBodyPrefab(bodyName);
             if (!EngiWalkerTurretBody)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin because \"" + bodyName + "\" doesn't exist");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin because \"" + bodyName + "\" doesn't exist");
                 return;
             }
 
@@ -222,14 +222,14 @@ namespace RiskOfNoir
                 var modelLocator = EngiWalkerTurretBody.GetComponent<ModelLocator>();
                 if (!modelLocator)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
                 GameObject modelObject = modelLocator.modelTransform.gameObject;
                 var skinController = modelObject ? modelObject.GetComponent<ModelSkinController>() : null;
                 if (!skinController)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
 
@@ -244,21 +244,21 @@ namespace RiskOfNoir
             {
                 if (ex.InnerException is ElementException elementException)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
                     InstanceLogger.LogWarning(ex.InnerException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
             }
             catch (Exception ex)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                 InstanceLogger.LogError(ex);
             }
 
@@ -269,14 +269,14 @@ namespace RiskOfNoir
                 var survivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == EngiWalkerTurretBody);
                 if (!survivorDef)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
                     return;
                 }
 
                 var skinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
                 if (!skinController)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
 
@@ -291,21 +291,21 @@ namespace RiskOfNoir
             {
                 if (ex.InnerException is ElementException elementException)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
                     InstanceLogger.LogWarning(ex.InnerException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
             }
             catch (Exception ex)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                 InstanceLogger.LogError(ex);
             }
         }
@@ -427,11 +427,11 @@ namespace RiskOfNoir
                 return;
             }
             string bodyName = "HuntressBody";
-            string name = "NoirHuntress";
+            string skinName = "NoirHuntress";
             GameObject HuntressBody = BodyCatalog.FindBodyPrefab(bodyName);
             if (!HuntressBody)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin because \"" + bodyName + "\" doesn't exist");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin because \"" + bodyName + "\" doesn't exist");
                 return;
             }
 
@@ -440,14 +440,14 @@ namespace RiskOfNoir
                 var modelLocator = HuntressBody.GetComponent<ModelLocator>();
                 if (!modelLocator)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
                 GameObject modelObject = modelLocator.modelTransform.gameObject;
                 var skinController = modelObject ? modelObject.GetComponent<ModelSkinController>() : null;
                 if (!skinController)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
 
@@ -462,21 +462,21 @@ namespace RiskOfNoir
             {
                 if (ex.InnerException is ElementException elementException)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
                     InstanceLogger.LogWarning(ex.InnerException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
             }
             catch (Exception ex)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                 InstanceLogger.LogError(ex);
             }
 
@@ -487,14 +487,14 @@ namespace RiskOfNoir
                 var survivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == HuntressBody);
                 if (!survivorDef)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
                     return;
                 }
 
                 var skinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
                 if (!skinController)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
 
@@ -509,21 +509,21 @@ namespace RiskOfNoir
             {
                 if (ex.InnerException is ElementException elementException)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
                     InstanceLogger.LogWarning(ex.InnerException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
             }
             catch (Exception ex)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                 InstanceLogger.LogError(ex);
             }
         }
@@ -631,11 +631,11 @@ namespace RiskOfNoir
                 return;
             }
             string bodyName = "RailgunnerBody";
-            string name = "NoirRailgunner";
+            string skinName = "NoirRailgunner";
             GameObject RailgunnerBody = BodyCatalog.FindBodyPrefab(bodyName);
             if (!RailgunnerBody)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin because \"" + bodyName + "\" doesn't exist");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin because \"" + bodyName + "\" doesn't exist");
                 return;
             }
 
@@ -644,14 +644,14 @@ namespace RiskOfNoir
                 var modelLocator = RailgunnerBody.GetComponent<ModelLocator>();
                 if (!modelLocator)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
                 GameObject modelObject = modelLocator.modelTransform.gameObject;
                 var skinController = modelObject ? modelObject.GetComponent<ModelSkinController>() : null;
                 if (!skinController)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
 
@@ -666,21 +666,21 @@ namespace RiskOfNoir
             {
                 if (ex.InnerException is ElementException elementException)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
                     InstanceLogger.LogWarning(ex.InnerException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
             }
             catch (Exception ex)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                 InstanceLogger.LogError(ex);
             }
 
@@ -691,14 +691,14 @@ namespace RiskOfNoir
                 var survivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == RailgunnerBody);
                 if (!survivorDef)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
                     return;
                 }
 
                 var skinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
                 if (!skinController)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
 
@@ -713,21 +713,21 @@ namespace RiskOfNoir
             {
                 if (ex.InnerException is ElementException elementException)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
                     InstanceLogger.LogWarning(ex.InnerException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
             }
             catch (Exception ex)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                 InstanceLogger.LogError(ex);
             }
         }
@@ -835,11 +835,11 @@ namespace RiskOfNoir
                 return;
             }
             string bodyName = "MercBody";
-            string name = "NoirMerc";
+            string skinName = "NoirMerc";
             GameObject MercBody = BodyCatalog.FindBodyPrefab(bodyName);
             if (!MercBody)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin because \"" + bodyName + "\" doesn't exist");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin because \"" + bodyName + "\" doesn't exist");
                 return;
             }
 
@@ -848,14 +848,14 @@ namespace RiskOfNoir
                 var modelLocator = MercBody.GetComponent<ModelLocator>();
                 if (!modelLocator)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
                 GameObject modelObject = modelLocator.modelTransform.gameObject;
                 var skinController = modelObject ? modelObject.GetComponent<ModelSkinController>() : null;
                 if (!skinController)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
 
@@ -870,21 +870,21 @@ namespace RiskOfNoir
             {
                 if (ex.InnerException is ElementException elementException)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
                     InstanceLogger.LogWarning(ex.InnerException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
             }
             catch (Exception ex)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + name + "\" skin to \"" + bodyName + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyName + "\"");
                 InstanceLogger.LogError(ex);
             }
 
@@ -895,14 +895,14 @@ namespace RiskOfNoir
                 var survivorDef = ContentManager.survivorDefs.FirstOrDefault(d => d.bodyPrefab == MercBody);
                 if (!survivorDef)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\" because SurvivorDef doesn't exist");
                     return;
                 }
 
                 var skinController = survivorDef.displayPrefab.GetComponentInChildren<ModelSkinController>();
                 if (!skinController)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
 
@@ -917,21 +917,21 @@ namespace RiskOfNoir
             {
                 if (ex.InnerException is ElementException elementException)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning($"Field causing issue: {ex.Message}, element: {elementException.Index}");
                     InstanceLogger.LogWarning(ex.InnerException.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
                 else
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\"");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                     InstanceLogger.LogWarning("Field causing issue: " + ex.Message);
                     InstanceLogger.LogError(ex.InnerException);
                 }
             }
             catch (Exception ex)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + name + "\" lobby skin to \"" + bodyName + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" lobby skin to \"" + bodyName + "\"");
                 InstanceLogger.LogError(ex);
             }
         }
