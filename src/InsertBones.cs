@@ -17,7 +17,7 @@ namespace RiskOfNoir
 		public void Awake()
 		{
 			var modelTransform = GetComponentInParent<ModelSkinController>().transform;
-			var afterTransform = modelTransform.transform.Find(afterPath);
+			var afterTransform = modelTransform.Find(afterPath);
 			
 			foreach (var path in rendererPaths)
 			{

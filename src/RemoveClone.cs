@@ -12,7 +12,7 @@ namespace RiskOfNoir
 
             while ((index = name.IndexOf(clonePostfix, System.StringComparison.Ordinal)) > -1)
             {
-                var end = index + clonePostfix.Length + 0;
+                var end = index + clonePostfix.Length;
  
                 if (end >= name.Length)
                     end = name.Length;

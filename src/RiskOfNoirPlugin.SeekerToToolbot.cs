@@ -17,8 +17,6 @@ namespace RiskOfNoir
     {
         private static void AddSeekerBodyNoirSeekerSkin()
         {
-            // SKIN ADD HELPERS
-
             static void LogFieldException(string failMessage, FieldException error)
             {
                 InstanceLogger.LogWarning(failMessage);
@@ -60,7 +58,6 @@ namespace RiskOfNoir
                     return;
                 }
 
-                // LOGIC
                 GameObject mdl = modelLocator.modelTransform.gameObject;
                 ModelSkinController skinController = mdl ? mdl.GetComponent<ModelSkinController>() : null;
 
@@ -119,8 +116,6 @@ namespace RiskOfNoir
 
         private static void AddFalseSonBodyNoirFalseSonSkin()
         {
-            // SKIN ADD HELPERS
-
             static void LogFieldException(string failMessage, FieldException error)
             {
                 InstanceLogger.LogWarning(failMessage);
@@ -162,7 +157,6 @@ namespace RiskOfNoir
                     return;
                 }
 
-                // LOGIC
                 GameObject mdl = modelLocator.modelTransform.gameObject;
                 ModelSkinController skinController = mdl ? mdl.GetComponent<ModelSkinController>() : null;
 
@@ -330,8 +324,6 @@ namespace RiskOfNoir
 
         private static void AddToolbotBodyNoirToolbotSkin()
         {
-            // SKIN ADD HELPERS
-
             static void LogFieldException(string failMessage, FieldException error)
             {
                 InstanceLogger.LogWarning(failMessage);
@@ -373,7 +365,6 @@ namespace RiskOfNoir
                     return;
                 }
 
-                // LOGIC
                 GameObject mdl = modelLocator.modelTransform.gameObject;
                 ModelSkinController skinController = mdl ? mdl.GetComponent<ModelSkinController>() : null;
 
